@@ -13,6 +13,10 @@ public abstract class BaseMoveAbility : PassiveAbility
 
     public float moveSpeed = 1;
     public float rotateSpeed = 90;
+    /// <summary>
+    /// Seconds for which walking is held; AttackAbility and HowlAbility set it.
+    /// </summary>
+    public float delay;
     public AudioClip moveSound;
     Audio moveSoundAudio;
     float velocity;

@@ -19,7 +19,7 @@ public class ChangeMoveTypeAbility : PassiveAbility
     
     public override void AbilityAwake()
     {
-        base.AbilityStart();
+        base.AbilityAwake();
 
         pathFind = GetAbility<PathFindAbility>();
 

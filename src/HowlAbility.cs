@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// </summary>
 [UsesAnimation("howl")]
 [RequiredAbility(typeof(Endurance))]
-[Prefix("Вой", "Howl", Prefix.PrefixType.Show)]
+[Prefix("Вой", "Howl", PrefixAttribute.PrefixType.Show)]
 public class HowlAbility : ActiveAbility
 {
     Endurance endurance;

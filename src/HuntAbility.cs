@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 [UsesAnimation("specialAttack")]
 [RequiredAbility(typeof(AttackAbility))]
-[Prefix("Рывок", "Hunt attack", Prefix.PrefixType.Show)]
+[Prefix("Рывок", "Hunt attack", PrefixAttribute.PrefixType.Show)]
 public class HuntAbility : ActiveAbility
 {
 	public Action Attack;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [UsesAnimation("jump")]
-[Prefix("Прыжок", "Лучше использовать LongJump (Затяжной прыжок), больше настроек", Prefix.PrefixType.Show)]
+[Prefix("Прыжок", "Лучше использовать LongJump (Затяжной прыжок), больше настроек", PrefixAttribute.PrefixType.Show)]
 [RequiredAbility(typeof(MoveAbility))]
 public class JumpAbility : ActiveAbility
 {

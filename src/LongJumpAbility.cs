@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 [UsesAnimation("jump")]
 [TargetRefresh(refreshType = RefreshMask.FixedUpdate)]
-[Prefix("Затяжной прыжок", "Long Jump", Prefix.PrefixType.Show)]
+[Prefix("Затяжной прыжок", "Long Jump", PrefixAttribute.PrefixType.Show)]
 public class LongJumpAbility : PassiveAbility
 {
 	private Vector3 jumpVector;
