@@ -1,0 +1,7 @@
+public class Endurance : StatAbility
+{
+    public void Change(float delta)
+    {
+        Value += delta;
+    }
+}

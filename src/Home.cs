@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Home : MonoBehaviour
+{
+    public Transform spawnObjectsTarget;
+}
