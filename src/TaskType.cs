@@ -1,0 +1,11 @@
+public enum TaskType
+{
+    None,
+    Eat,
+    KillPeacefulAnimal,
+    KillPredator,
+    KillBoss,
+    GrowUp,
+    FindFemale,
+    GetChildToAGroup
+}
