@@ -18,6 +18,8 @@ public class HowlAbility : ActiveAbility
         base.AbilityStart();
         endurance = GetAbility<Endurance>();
         move = GetAbility<MoveAbility>();
+        // Nothing else activates it, so its button would stay hidden.
+        AddActivator(this);
     }
 
     public override void Act()

@@ -8,6 +8,12 @@ public class MakeChildAbility : ActiveAbility
     public Action Done;
     public Home home;
 
+    public override void AbilityAwake()
+    {
+        base.AbilityAwake();
+        AddActivator(this);
+    }
+
     public override void Act()
     {
         base.Act();
