@@ -14,6 +14,8 @@ public class MoveAbility : BaseMoveAbility
     protected override void OnActivate()
     {
         base.OnActivate();
+        // Walking falls again after a flight or a glide, which turn gravity off.
+        if (moveType == 0) animal.useGravity = true;
         animal.animators.ForEach(animator => animator.SetInteger("moveType", moveType));
     }
 
