@@ -64,6 +64,7 @@ public class AttackAbility : ActiveAbility
 
 	public override void Act()
 	{
+		if (!CheckEndurance()) return;
 		base.Act();
 		attackStartTimer = Time.time;
 
