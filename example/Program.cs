@@ -153,9 +153,7 @@ static class Program
     {
         var go = new GameObject(typeof(T).Name);
         go.transform.SetParent(animal.transform, false);
-        var ability = go.AddComponent<T>();
-        if (ability is ActiveAbility active) active.actionSounds = new AudioClip[0];
-        return ability;
+        return go.AddComponent<T>();
     }
 
     // A player ability and the canvas button whose onClick calls its Act, as the scene wires it.
@@ -210,8 +208,7 @@ static class Program
     {
         var age = ScriptableObject.CreateInstance<Age>();
         age.name = name;
-        foreach (var (field, value) in new (string, object)[] { ("scale", scale), ("statsMultiplier", stats),
-            ("abilitiesTypesToDeactivate", new List<string>()) })
+        foreach (var (field, value) in new (string, object)[] { ("scale", scale), ("statsMultiplier", stats) })
             typeof(Age).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(age, value);
         return age;
     }

@@ -85,7 +85,6 @@ public class AbilityTests : GameTest
         Add<FlightSpeedAbility>(player).perLevelStats = new[] { 1f, 3 };
         Add<FlightVectorAbility>(player).perLevelStats = new[] { 45f, 75 };
         var fly = Add<FlyAbility>(player);
-        fly.abilitiesToDeactivate = new();
         Wake(player);
 
         foreach (var a in player.abilities.Where(a => a != fly)) { a.level = 1; a.UpdateLevel(); }

@@ -7,11 +7,10 @@ public class CombatTests : GameTest
 {
     public CombatTests() => Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(40, 1, 40), 8);
 
-    // A player ability with its canvas button and no sounds, as the scene sets it.
+    // A player ability with its canvas button, as the scene sets it.
     static T Btn<T>(Animal a) where T : ActiveAbility
     {
         var x = Add<T>(a);
-        x.actionSounds = new AudioClip[0];
         ButtonFor(x);
         return x;
     }

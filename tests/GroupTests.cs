@@ -12,7 +12,7 @@ public class GroupTests : GameTest
         var p = NewAnimal<Player>("Player", Vector3.up);
         var g = Add<GetAllysAbility>(p);
         g.triggerCollider = Trigger(p, 3);
-        g.level = level; g.alliesPerLevel = perLevel; g.actionSounds = new AudioClip[0];
+        g.level = level; g.alliesPerLevel = perLevel;
         ButtonFor(g);
         return (p, g);
     }
@@ -128,7 +128,7 @@ public class GroupTests : GameTest
         var (p, group) = Leader(1);
         var parent = Add<ParentAbility>(p);
         var make = Add<MakeChildAbility>(p);
-        make.home = home; make.actionSounds = new AudioClip[0];
+        make.home = home;
         ButtonFor(make);
         var grab = Add<GrabAbility>(p);
         ButtonFor(grab);

@@ -53,7 +53,6 @@ public class MoveTests : GameTest
         var endurance = Add<Endurance>(player);
         var jump = Add<JumpAbility>(player);
         ButtonFor(jump);
-        jump.actionSounds = new AudioClip[0];
         jump.jumpMultiplier = 2;
         Wake(player);
         move.delay = 0.5f;
