@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { Normal, UnscaledTime = 2 }
 
     // Keeps its parameters; a trigger is a bool that stays set until ResetTrigger (nothing consumes it).
     public class Animator : Behaviour
@@ -25,7 +25,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         [SerializeField] Material[] materials = new Material[0];
         // Copies in and out, as Unity does.
         public Material[] sharedMaterials { get => (Material[])materials.Clone(); set => materials = (Material[])value.Clone(); }
@@ -39,10 +38,7 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
 
-    public class Material : Object
-    {
-        public Color color = Color.white;
-    }
+    public class Material : Object { }
 
     public class Texture : Object
     {
@@ -56,16 +52,14 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public int depth;
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
     }
 
     public class Sprite : Object
     {
         public Texture2D texture;
         public Rect rect;
-        public Vector2 pivot;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 
     public class Camera : Behaviour
@@ -77,7 +71,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length;
-        public static AudioClip Create(string name, float length) => new AudioClip { name = name, length = length };
     }
 
     // Plays for clip.length seconds of Time.time (for ever when looping); makes no sound.
@@ -92,6 +85,5 @@ namespace UnityEngine
         public void Play() { playing = clip != null; paused = false; end = Time.time + (clip != null ? clip.length : 0); }
         public void Pause() { if (isPlaying) { paused = true; left = end - Time.time; } }
         public void UnPause() { if (paused) { paused = false; end = Time.time + left; } }
-        public void Stop() => playing = paused = false;
     }
 }

@@ -81,9 +81,6 @@ namespace UnityEngine
         public static float time => (float)Now;
         public static float deltaTime { get; internal set; } = 0.02f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        // There is no time scale and no other clock: real time is the simulated time.
-        public static float realtimeSinceStartup => (float)now;
-        public static float unscaledTime => (float)now;
         public static int frameCount { get; internal set; }
     }
 

@@ -10,7 +10,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message, Object context = null) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine(message);
         public static void LogError(object message, Object context = null) => Console.Error.WriteLine(message);
     }
 
@@ -36,7 +35,6 @@ namespace UnityEngine
         class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -45,26 +43,22 @@ namespace UnityEngine
         static Store Data => store ??= File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) ?? new Store() : new Store();
 
         public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Data.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) => Set(Data.ints, key, value);
-        public static void SetFloat(string key, float value) => Set(Data.floats, key, value);
         public static void SetString(string key, string value) => Set(Data.strings, key, value);
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
         public static void DeleteAll() { store = new Store(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Data));
 
         static void Set<T>(Dictionary<string, T> d, string key, T value)
         {
             Data.ints.Remove(key);
-            Data.floats.Remove(key);
             Data.strings.Remove(key);
             d[key] = value;
             Save();
         }
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {

@@ -46,9 +46,7 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object =>
             GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
 
-        public static T Instantiate<T>(T original) where T : Object => Clone(original, null, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Clone(original, parent, true, position, rotation);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, false, default, default);
 
         static T Clone<T>(T original, Transform parent, bool pose, Vector3 position, Quaternion rotation) where T : Object

@@ -12,8 +12,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
     }
 }
@@ -30,7 +28,6 @@ namespace UnityEngine.UI
     public class Text : MonoBehaviour
     {
         public string text;
-        public Color color = Color.black;
     }
 
     public class Image : MonoBehaviour
@@ -43,7 +40,6 @@ namespace UnityEngine.UI
     public class RawImage : MonoBehaviour
     {
         public Texture texture;
-        public Color color = Color.white;
     }
 
     public class GridLayoutGroup : MonoBehaviour

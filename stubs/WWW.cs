@@ -1,7 +1,6 @@
 // Stand-in for Unity: WWW, a real HTTP GET through HttpClient.
 using System;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
@@ -27,7 +26,6 @@ namespace UnityEngine.Networking
         }
 
         public override bool keepWaiting => !request.IsCompleted;
-        public string text => bytes == null ? "" : Encoding.UTF8.GetString(bytes);
 
         // A texture of the size in the PNG header (big-endian width and height at bytes 16 and 20); null if not a PNG.
         public Texture2D texture
