@@ -216,6 +216,7 @@ public class CombatTests : GameTest
         Wake(p);
 
         grab.button.onClick.Invoke();
+        StandIn.Run(0.5f); // no exit for the berry now on the carrier's body
         Assert.Same(berry, grab.foodInMouth);
         Assert.Same(grab.mouth, berry.transform.parent);
         Assert.True(box.isTrigger);
