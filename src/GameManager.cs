@@ -20,7 +20,7 @@ namespace CM1112Eyjhc66256932
             if (!infoText) return;
             infoText.text = text;
             infoText.gameObject.SetActive(true);
-            StopCoroutine(hiding);
+            if (hiding != null) StopCoroutine(hiding);
             hiding = StartCoroutine(HideInfo());
         }
 

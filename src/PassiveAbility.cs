@@ -37,7 +37,7 @@ public abstract class PassiveAbility : Ability
 
     void StartRefreshing()
     {
-        StopCoroutine(refreshing);
+        if (refreshing != null) StopCoroutine(refreshing);
         refreshing = isActiveAndEnabled ? StartCoroutine(Refresh()) : null;
     }
 

@@ -22,7 +22,7 @@ public class UIController : MonoSingleton<UIController>
     public void FadeTo(Color color, float seconds)
     {
         if (!fade) return;
-        StopCoroutine(fading);
+        if (fading != null) StopCoroutine(fading);
         Color from = fade.color;
         fading = StartCoroutine(Tween(seconds, k => fade.color = Color.Lerp(from, color, k)));
     }
@@ -35,7 +35,7 @@ public class UIController : MonoSingleton<UIController>
 
     public void ResetProgressBar(Sprite sprite, float progress)
     {
-        StopCoroutine(filling);
+        if (filling != null) StopCoroutine(filling);
         ShowProgress(sprite, progress);
     }
 

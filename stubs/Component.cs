@@ -90,7 +90,9 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine)
         {
-            if (routine != null) routine.done = true;
+            // Unity refuses null here.
+            if (routine == null) throw new ArgumentNullException(nameof(routine));
+            routine.done = true;
         }
 
         public void StopAllCoroutines()
