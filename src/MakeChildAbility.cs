@@ -29,7 +29,6 @@ public class MakeChildAbility : ActiveAbility
         childAbility.parentFemale = mother.animal;
         childAbility.parent = parent;
         childAbility.home = home;
-        childAbility.ForceStart();
 
         parent.childs.Add(child);
         mother.iFuckedWithYou = true;

@@ -8,7 +8,8 @@ public class ParentAbility : Ability
 
     public void GrowChilds()
     {
-        foreach (var child in childs)
+        // Only those still children grow: Grow wraps round to the first age.
+        foreach (var child in childs.FindAll(c => c.GetAbility<ChildAbility>().active))
         {
             child.GetAbility<AgeAbility>().Grow();
             // No longer a child: it may join the group now.

@@ -138,6 +138,7 @@ public class GroupTests : GameTest
         Wake(she); Wake(p);
         group.button.onClick.Invoke();
         make.button.onClick.Invoke();
+        StandIn.Step(); // the child's Start
 
         var child = Assert.Single(parent.childs);
         var ca = child.GetAbility<ChildAbility>();
@@ -150,6 +151,7 @@ public class GroupTests : GameTest
         Assert.Contains(ca, mother.deactivators);
         Assert.Contains(ca, she.GetAbility<PeacefulAbility>().deactivators);
         Assert.Same(ca.transform, she.GetAbility<PathFindAbility>().target);
+        Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "childRunTarget");
         StandIn.Run(0.5f);
         Assert.InRange(Vector3.Distance(home.transform.position, child.GetAbility<PathFindAbility>().target.position), 0, 0.71f);
 
@@ -164,6 +166,9 @@ public class GroupTests : GameTest
         }
         Assert.Equal(1, child.transform.localScale.x);
         Assert.False(ca.active);
+        // Grown children do not grow again.
+        for (int i = 0; i < 3; i++) { grab.foodInMouth = new GameObject("Meat").AddComponent<Food>(); feed.Fed(); }
+        Assert.Equal(1, child.transform.localScale.x);
     }
 
     [Fact]
