@@ -16,6 +16,9 @@ public class MoveAbility : BaseMoveAbility
         base.OnActivate();
         // Walking falls again after a flight or a glide, which turn gravity off.
         if (moveType == 0) animal.useGravity = true;
+        // A flight leaves the body pitched: walking and swimming go on level.
+        var t = animal.animalTransform;
+        t.LookAt(t.forward.XZ() + t.position);
         animal.animators.ForEach(animator => animator.SetInteger("moveType", moveType));
     }
 

@@ -157,6 +157,7 @@ public class MoveTests : GameTest
         Click(fly.landButton);
         Run(0.5f);
         Assert.Equal(1, at.position.y, 2);
+        Assert.Equal(0, at.forward.y, 3); // walks level after the flight's pitch
         Assert.True(move.active && !fly.active && jump.button.gameObject.activeSelf);
         Assert.True(fly.flyButton.activeSelf && !fly.landButton.activeSelf && animator.GetInteger("moveType") == 0);
 
