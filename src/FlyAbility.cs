@@ -73,12 +73,12 @@ public class FlyAbility : BaseMoveAbility, IItemChecker
         abilitiesToDeactivate.RemoveAll(a => !animal.abilities.Contains(a));
 
         changeMoveType = GetAbility<ChangeMoveTypeAbility>();
+        groundLayer = LayerMask.NameToLayer("Ground");
+        waterLayer = LayerMask.NameToLayer("Water");
 
         base.AbilityStart();
         
         GetOnEnterWaterMove();
-        groundLayer = LayerMask.NameToLayer("Ground");
-        waterLayer = LayerMask.NameToLayer("Water");
         
         PathFindAbility pathFindAbility = GetAbility<PathFindAbility>();
         if (pathFindAbility != null)

@@ -208,6 +208,7 @@ public class MoveTests : GameTest
         path.target = bird.transform;
         Wake(bird); Wake(deer); Wake(hawk);
         Run(0.6f);
+        Assert.Equal(0, bird.transform.position.y); // not lifted off its own collider
         Assert.True(fly.active && !move.active);
         Assert.Contains(change, move.deactivators);
 
