@@ -13,7 +13,7 @@ public class Breakeable : MonoBehaviour
         foreach (var rb in GetComponentsInChildren<Rigidbody>())
         {
             rb.isKinematic = false;
-            rb.velocity = push * power;
+            rb.velocity = push;
         }
         DestroyManager.Destroy(gameObject, destroyDelay);
     }

@@ -79,7 +79,7 @@ public class CombatTests : GameTest
         Assert.Equal(40, enemy.Value);
         Assert.Equal(100, friend.Value);
         Assert.Equal(95, p.GetAbility<Endurance>().Value);
-        Assert.Equal(new Vector3(0, 0, 900), crate.velocity);
+        Assert.Equal(new Vector3(0, 0, 30), crate.velocity);
         Assert.False(crate.isKinematic || killed);
 
         attack.button.onClick.Invoke();
