@@ -218,7 +218,7 @@ public class HuntAbility : ActiveAbility
 
 					Food f = Food.Check(nearBotTarget.gameObject);
 
-					if (f && !f.cantEatThis)
+					if (isKilled && f && !f.cantEatThis)
 					{
 						grabAbility.CheckItem(nearBotTarget.gameObject);
 						grabAbility.Act();
@@ -228,8 +228,8 @@ public class HuntAbility : ActiveAbility
 						break;
 					}
 				}
-				// A hit on a target that is not edible goes back to searching without setting the
-				// deactivator and without breaking the loop.
+				// A hit on a target that survives or is not edible goes back to searching without
+				// setting the deactivator and without breaking the loop.
 				StartChecking();
 			}
 		}

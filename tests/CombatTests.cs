@@ -122,7 +122,7 @@ public class CombatTests : GameTest
     {
         var p = NewPlayer();
         var hunt = Btn<HuntAbility>(p);
-        hunt.enemyMask = 1; hunt.huntRadius = 3;
+        hunt.enemyMask = 1; hunt.huntRadius = 3; hunt.damage = 60;
         var grab = NewGrab(p);
         var hare = NewBot(Side.Neutral, 0, 2.5f, 0.5f);
         // A trigger, so the dash can reach it.
@@ -139,10 +139,19 @@ public class CombatTests : GameTest
 
         hunt.button.onClick.Invoke();
         StandIn.Run(1f);
+        // It survives: not grabbed, and the hunt searches again.
+        Assert.Equal(40, hare.GetAbility<Health>().Value);
+        Assert.Null(grab.foodInMouth);
+        p.transform.position = Vector3.up;
+        StandIn.Run(1.1f);
+        Assert.True(hunt.button.gameObject.activeSelf);
+
+        hunt.button.onClick.Invoke();
+        StandIn.Run(1f);
         Assert.Equal(0, hare.GetAbility<Health>().Value);
         Assert.Same(hare.GetComponent<Food>(), grab.foodInMouth);
         Assert.Same(grab.mouth, hare.transform.parent);
-        Assert.InRange(p.GetAbility<Endurance>().Value, 60, 74);
+        Assert.InRange(p.GetAbility<Endurance>().Value, 35, 49);
     }
 
     [Fact]
