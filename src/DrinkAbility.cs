@@ -45,6 +45,8 @@ public class DrinkAbility : ActiveAbility, IItemChecker
         var ray = new Ray(transform.position, Vector3.down);
         RaycastHit hit;
         raycasted = Physics.Raycast(ray, out hit, raycastDistance, raycastLayerMask, QueryTriggerInteraction.Collide);
+        // The state follows the ray as well as the trigger.
+        UpdateState();
     }
 
     protected override void CheckState()

@@ -200,19 +200,23 @@ public class CombatTests : GameTest
         var drink = Btn<DrinkAbility>(p);
         drink.trigger = Trigger(p, 1.2f, Vector3.forward);
         drink.raycastLayerMask = 1 << 4; drink.raycastDistance = 3;
-        drink.transform.localPosition = new Vector3(0, 0, 2.4f);
+        drink.transform.localPosition = new Vector3(0, 0, 1.5f);
         Box("Pond", new Vector3(0, -0.4f, 4), new Vector3(10, 1, 4), 4, true);
         // Water beside the path: in the trigger but never under the ray.
         Box("Puddle", new Vector3(1.6f, 0.5f, 0), Vector3.one, 4, true);
         Wake(p);
         p.Joystick = Vector3.forward;
         for (int i = 0; i < 200 && !drink.active; i++) StandIn.Step();
-        Assert.InRange(p.transform.position.z, 0.15f, 0.4f);
+        // The trigger found the pond first: drinking waits for the ray.
+        Assert.InRange(p.transform.position.z, 0.5f, 0.65f);
         Assert.True(drink.button.gameObject.activeSelf);
 
         water.Value = 40;
         drink.button.onClick.Invoke();
         Assert.Equal(60, water.Value);
+        p.Joystick = Vector3.back;
+        StandIn.Run(0.1f);
+        Assert.False(drink.active || drink.button.gameObject.activeSelf);
     }
 
     [Fact]
