@@ -22,15 +22,12 @@ public class Health : StatAbility
     }
 
     /// <summary>
-    /// Returns true only on the hit that kills. stun holds the victim's moves for a second;
-    /// hitAnimation sets the "hit" trigger on its animators.
+    /// Returns true only on the hit that kills.
     /// </summary>
     public bool ApplyDamage(Object source, string reason, float damage, bool stun = false, bool hitAnimation = false)
     {
         if (Value <= 0) return false;
         Value -= damage;
-        if (stun) GetAbilities<BaseMoveAbility>().ForEach(move => move.delay = Mathf.Max(move.delay, 1));
-        if (hitAnimation) animal.animators.ForEach(animator => animator.SetTrigger("hit"));
         if (Value > 0) return false;
         Death?.Invoke(this, reason);
         return true;
