@@ -1,19 +1,15 @@
 using UnityEngine;
 
-[Prefix("Союзник", "Ally")]
-[RequiredAbility(typeof(PathFindAbility))]
 public class AllyAbility : Ability
 {
     public bool isAlly;
     // Has had a child with the leader.
     public bool iFuckedWithYou;
-    public Animal leader;
     public Animal childPrefab;
 
     public void SetAlly(Animal leader)
     {
         isAlly = true;
-        this.leader = leader;
         GetAbility<PathFindAbility>().SetTarget(this, leader.animalTransform);
         // Peaceful would pick its own targets again, so it stops for good.
         var peaceful = GetAbility<PeacefulAbility>();

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-[Prefix("Завести ребенка", "Make child")]
-[RequiredAbility(typeof(GetAllysAbility), typeof(ParentAbility))]
 public class MakeChildAbility : ActiveAbility
 {
     public Action Done;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-[Prefix("Родитель", "Parent")]
 public class ParentAbility : Ability
 {
     public List<Animal> childs = new List<Animal>();

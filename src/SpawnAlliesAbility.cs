@@ -1,7 +1,6 @@
 using UnityEngine;
 
 [TargetRefresh(refreshMin = 0.2f, refreshMax = 5f, refreshTime = 2f, refreshType = RefreshMask.Timer)]
-[Prefix("Призыв союзников", "Spawn allies")]
 public class SpawnAlliesAbility : PassiveAbility
 {
     public override void Act()

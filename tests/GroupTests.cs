@@ -49,7 +49,6 @@ public class GroupTests : GameTest
         var ally = Assert.Single(group.allies);
         Assert.Same(wolf, ally.animal);
         Assert.True(ally.isAlly);
-        Assert.Same(p, ally.leader);
         Assert.Same(p.transform, wolf.GetAbility<PathFindAbility>().target);
         Assert.Equal(1, PlayerPrefs.GetInt("alliesCount"));
         Assert.Equal("Wolf", PlayerPrefs.GetString("ally_0_name"));
@@ -75,7 +74,7 @@ public class GroupTests : GameTest
         Assert.Equal(2, spawned.Length);
         foreach (var a in spawned)
         {
-            Assert.Same(alpha, a.leader);
+            Assert.Same(alpha.transform, a.GetAbility<PathFindAbility>().target);
             Assert.Equal(70, a.GetAbility<Health>().Value);
             Assert.Equal(11, a.GetAbility<AttackAbility>().damage);
         }
@@ -212,7 +211,6 @@ public class GroupTests : GameTest
         var ally = Assert.Single(group.allies);
         Assert.Equal("Wolf(Clone)", ally.animal.name);
         Assert.True(ally.isAlly && ally.iFuckedWithYou);
-        Assert.Same(p, ally.leader);
         Assert.Equal("Skin2", ally.animal.GetComponent<MeshRenderer>().sharedMaterial.name);
         Assert.InRange(Vector3.Distance(p.transform.position, ally.animal.transform.position), 3.99f, 6.01f);
         ally.GetAbility<Health>().ApplyDamage(null, "test", 1000);
