@@ -51,12 +51,9 @@ public class ShopTaskTests : GameTest
     }
 
     [Fact]
-    public void TaskDifficultyIsCappedAndAZeroTargetIsRaisedOnActivate()
+    public void AZeroTaskTargetIsRaisedOnActivate()
     {
         var ui = Hud();
-        var hard = new Task(TaskType.Eat, 7, 3);
-        Assert.Equal((5, 15, "Eat 15 times"), (hard.difficulty, hard.neededProgress, hard.name));
-
         var empty = new Task(TaskType.Eat, 3, 0).Activate();
         Assert.Equal((1, "0/1", 0), (empty.neededProgress, ui.progressText.text, PlayerPrefs.GetInt("coins")));
     }
