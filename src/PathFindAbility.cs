@@ -1,9 +1,8 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Leads a bot to its target. There is no navigation graph: it steers straight at the target, so
-/// graphMask and the tag availabilities are only kept.
+/// graphMask is only kept and tag availabilities change nothing.
 /// </summary>
 public class PathFindAbility : PassiveAbility
 {
@@ -11,8 +10,6 @@ public class PathFindAbility : PassiveAbility
 
     public Transform target;
     public int graphMask = -1;
-
-    readonly Dictionary<string, bool> tagAvailability = new Dictionary<string, bool>();
 
     public bool TargetReached => target && Vector3.Distance(target.position, animal.animalTransform.position) < reachDistance;
 
@@ -37,6 +34,5 @@ public class PathFindAbility : PassiveAbility
 
     public void SetTagAvailability(string tag, bool available)
     {
-        tagAvailability[tag] = available;
     }
 }
