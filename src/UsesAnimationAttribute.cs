@@ -7,7 +7,7 @@ using System;
 [AttributeUsage(AttributeTargets.Class)]
 public class UsesAnimationAttribute : Attribute
 {
-    public enum MoveType { All, Walk, Fly, Swim, WallMove }
+    public enum MoveType { All }
 
     public readonly string animation;
     public readonly string parameter;
