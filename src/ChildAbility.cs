@@ -67,6 +67,7 @@ public class ChildAbility : PassiveAbility
     {
         base.OnDeactivate();
 
+		peacefulAbility.RemoveDeactivator(this);
 		allyAbility.RemoveDeactivator(this);
 	}
 

@@ -165,6 +165,7 @@ public class GroupTests : GameTest
         }
         Assert.Equal(1, child.transform.localScale.x);
         Assert.False(ca.active);
+        Assert.True(child.GetAbility<PeacefulAbility>().active);
         // Grown children do not grow again.
         for (int i = 0; i < 3; i++) { grab.foodInMouth = new GameObject("Meat").AddComponent<Food>(); feed.Fed(); }
         Assert.Equal(1, child.transform.localScale.x);
