@@ -228,9 +228,10 @@ public class HuntAbility : ActiveAbility
 						break;
 					}
 				}
-				// A hit on a target that survives or is not edible goes back to searching without
-				// setting the deactivator and without breaking the loop.
+				// A hit on a target that survives or is not edible ends the dash the same way.
+				AddDeactivator(this);
 				StartChecking();
+				break;
 			}
 		}
 	}

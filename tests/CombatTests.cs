@@ -142,6 +142,7 @@ public class CombatTests : GameTest
         // It survives: not grabbed, and the hunt searches again.
         Assert.Equal(40, hare.GetAbility<Health>().Value);
         Assert.Null(grab.foodInMouth);
+        Assert.Contains(hunt, hunt.deactivators);
         p.transform.position = Vector3.up;
         StandIn.Run(1.1f);
         Assert.True(hunt.button.gameObject.activeSelf);
