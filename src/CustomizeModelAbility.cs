@@ -42,10 +42,6 @@ public class CustomizeModelAbility : CustomizeAbillity
         }
         else
         {
-            // Without skins, the stored selection is always replaced by a random index from 0 to
-            // Count - 1.
-            selected = Random.Range(0, gameObjects.Count);
-
             for (int i = 0; i < gameObjects.Count; i++)
             {
                 gameObjects[i].SetActive(selected == i);

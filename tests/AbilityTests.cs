@@ -198,5 +198,7 @@ public class AbilityTests : GameTest
         Wake(bot);
         Assert.Equal(mat.skins[mat.selected].materials, body.sharedMaterials);
         Assert.Same(model.gameObjects[model.selected], Assert.Single(model.gameObjects, g => g.activeSelf));
+        // A chosen object is shown, as a saved ally's is.
+        for (int i = 0; i < 3; i++) { model.SetCustom(i); Assert.True(model.gameObjects[i].activeSelf); }
     }
 }
