@@ -151,8 +151,9 @@ public class FlyAbility : BaseMoveAbility, IItemChecker
 
         Vector3 upDownVector = Vector3.up * moveDirection.y * moveSpeed;
 
-        // Unless the animal may fall into water, vertical motion is clamped to stay above water.
-        if (onEnterWaterMove != null && !fallOnWater)
+        // Unless the animal may fall into water and has a move to go on with there, vertical
+        // motion is clamped to stay above water.
+        if (onEnterWaterMove == null || !fallOnWater)
         {
             upDownVector = CheckWaterCollision(upDownVector);
         }

@@ -59,8 +59,8 @@ public class LongJumpAbility : PassiveAbility
 	{
 		if (playerAbility && jumpButton)
 		{
-			// The button is usable only while endurance covers enduranceCost.
-			bool isActive = endurance.Value >= enduranceCost;
+			// The button is usable only while endurance covers enduranceCost, or without endurance.
+			bool isActive = endurance == null || endurance.Value >= enduranceCost;
 			jumpButton.interactable = isActive;
 			if (buttonCd) buttonCd.enabled = isActive;
 		}
@@ -207,6 +207,8 @@ public class LongJumpAbility : PassiveAbility
 			if (jumpedTime + maxJumpTime < Time.time) AddDeactivator(this);
 
 		}
+		// Endurance that runs short ends the glide.
+		else AddDeactivator(this);
 	}
 	#endregion
 }

@@ -128,6 +128,22 @@ public class MoveTests : GameTest
         Assert.True(!jump.active && move.active && at.position.y > 2);
         Run(1f);
         Assert.Equal(1, at.position.y, 2);
+
+        // Endurance that runs short mid-glide ends it.
+        endurance.Value = 20.1f;
+        jump.jumpButton.onClick.Invoke();
+        Step();
+        Assert.True(!jump.active && move.active);
+    }
+
+    [Fact]
+    public void LongJumpWithoutEnduranceKeepsItsButtonUsable()
+    {
+        var jump = NewJumper(out var player, out _, out _);
+        Wake(player);
+        jump.jumpButton.interactable = false;
+        Step();
+        Assert.True(jump.jumpButton.interactable);
     }
 
     [Fact]
@@ -176,12 +192,19 @@ public class MoveTests : GameTest
         var fly = AddFly(player);
         fly.trigger = Trigger(player, 0.3f);
         var change = Add<ChangeMoveTypeAbility>(player);
-        Wake(player);
+        // A bird with no move to go on with in water, led down into it.
+        var bird = NewAnimal<Bot>("Bird", new Vector3(5, 2, 0));
+        AddFly(bird);
+        var below = new GameObject("Below").transform;
+        below.position = new Vector3(5, -5, 0);
+        bird.GetComponentInChildren<PathFindAbility>(true).target = below;
+        Wake(player); Wake(bird);
         change.ChangeMoveType(fly);
         player.Joystick = new Vector3(0, -1, 0);
         Run(3f);
         // The water's top (0) + waterGap (0.5).
         Assert.InRange(at.position.y, 0.5f, 0.65f);
+        Assert.InRange(bird.transform.position.y, 0.5f, 0.65f);
         Assert.True(fly.active);
 
         fly.fallOnWater = true;
