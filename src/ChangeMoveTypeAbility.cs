@@ -43,6 +43,7 @@ public class ChangeMoveTypeAbility : PassiveAbility
             {
                 targetAnimal = pathFind.target.GetComponent<Animal>();
             }
+            else targetAnimal = null;
         }
 
         if (targetAnimal != null)

@@ -149,7 +149,9 @@ public class CrosspromoLoader : MonoSingleton<CrosspromoLoader>
                 if (String.IsNullOrEmpty(www.error))
                 {
                     // The sprite uses the full texture with its pivot at the bottom-left corner.
-                    Sprite s = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+                    // Each read of www.texture makes a new texture, so it is read once.
+                    Texture2D texture = www.texture;
+                    Sprite s = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
                     if (s != null)
                     {
                         s.name = itm.id;
