@@ -181,6 +181,11 @@ public class MoveTests : GameTest
         Assert.True(fly.active && !move.active && !jump.button.gameObject.activeSelf);
         Assert.True(animator.GetInteger("moveType") == 1 && !player.useGravity);
         Assert.True(fly.landButton.activeSelf && !fly.flyButton.activeSelf);
+
+        // The player's change is not put off by another hold on the move.
+        move.AddDeactivator(jump);
+        Click(fly.landButton);
+        Assert.True(!fly.active && !move.active);
     }
 
     [Fact]
