@@ -28,7 +28,7 @@ public abstract class Ability : MonoBehaviour
     public virtual void AbilityAwake()
     {
         // Player.Instance must exist before AbilityAwake, and animal must already be assigned.
-        playerAbility = animal == (Animal)Player.Instance;
+        playerAbility = animal == Player.Instance;
         deactivators = new List<Object>();
     }
 

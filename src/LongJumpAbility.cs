@@ -126,7 +126,7 @@ public class LongJumpAbility : PassiveAbility
 			direction = new Vector3(0, Mathf.Sin(angle * Mathf.Deg2Rad), Mathf.Cos(angle * Mathf.Deg2Rad));
 			// Without FlightSpeedAbility the speed is the first move ability's speed times
 			// jumpKoef, so moveAbilities must not be empty.
-			jumpVector = direction * (!(speed) ? moveAbilities[0].moveSpeed * jumpKoef : speed.currentSpeed);
+			jumpVector = direction * (!speed ? moveAbilities[0].moveSpeed * jumpKoef : speed.currentSpeed);
 
 			if (animal.cc != null)
 			{

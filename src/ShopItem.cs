@@ -84,7 +84,7 @@ public class ShopItem : MonoBehaviour
 
 	public void SetAnimatorParameters()
 	{
-		if (!(mannequin != null) || mannequin.animators == null)
+		if (mannequin == null || mannequin.animators == null)
 		{
 			return;
 		}
