@@ -32,8 +32,7 @@ public class BuyableAbility : MonoBehaviour
 		// keeps its value.
 		foreach (Ability ability in Player.Instance.abilities)
 		{
-			string text = ability.GetType().FullName;
-			if (string.Equals(text, abilityTypeName))
+			if (string.Equals(ability.GetType().FullName, abilityTypeName))
 			{
 				this.ability = ability;
 				break;

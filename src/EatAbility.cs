@@ -94,9 +94,7 @@ public class EatAbility : ActiveAbility, IItemChecker
 
                 if (satiety != null)
                 {
-                    float vr = eatenByTick * currentFood.satietyRestore;
-
-                    satiety.Value += vr;
+                    satiety.Value += eatenByTick * currentFood.satietyRestore;
                 }
 
                 if (venom != null)

@@ -144,10 +144,9 @@ public class FlyAbility : BaseMoveAbility, IItemChecker
         // Smooths speed toward the input. Each call moves by refreshTime * 4 of the gap, so at
         // refreshTime 0.05 it covers 20% of the gap.
         currentFlySpeed = Mathf.Lerp(currentFlySpeed, moveDirection.z, refreshTime * 4);
-        Vector3 forwardVector;
         // Only the horizontal facing drives forward motion, so pitch tilt does not change height
         // or speed.
-        forwardVector = (animal.animalTransform.forward.XZ()).normalized * currentFlySpeed * moveSpeed;
+        Vector3 forwardVector = animal.animalTransform.forward.XZ().normalized * currentFlySpeed * moveSpeed;
 
         Vector3 upDownVector = Vector3.up * moveDirection.y * moveSpeed;
 
@@ -338,17 +337,14 @@ public class FlyAbility : BaseMoveAbility, IItemChecker
 
     protected override void CastPlayerJoystick()
     {
-        Vector3 joy = Player.Instance.Joystick;
-        moveDirection = new Vector3(joy.x, joy.y, joy.z);
+        moveDirection = Player.Instance.Joystick;
     }
 
     protected override void CastBotMovement()
     {
         if (pathFindAbility.active)
         {
-            Vector3 moveVector = pathFindAbility.moveDirection;
-
-            moveDirection = moveVector;
+            moveDirection = pathFindAbility.moveDirection;
         }
 
         if ((animal as Bot).mustLookOnTarget)
