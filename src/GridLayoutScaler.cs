@@ -37,20 +37,20 @@ public class GridLayoutScaler : MonoBehaviour
 		float gridLayoutHeigth = layoutGroup.cellSize.y;
 		float spacingRight = layoutGroup.spacing.x;
 		float spacingBottom = layoutGroup.spacing.y;
-		float num = 0f;
+		float rowWidth = 0f;
 		if (shopCtrl)
 		{
 			// Total row width: 3 tabs of 100 with 10 spacing give 3*110-10 = 320.
-			num = shopCtrl.tabs.Where((ShopController.ShopTab o) => o.show).Count() * (gridLayoutWidth + spacingRight) - spacingRight;
-			if (num > width)
+			rowWidth = shopCtrl.tabs.Where((ShopController.ShopTab o) => o.show).Count() * (gridLayoutWidth + spacingRight) - spacingRight;
+			if (rowWidth > width)
 			{
-				// Scale factor width/num: width 160, num 320 halves cells to 50 and spacing to 5.
-				float num2 = width * gridLayoutWidth / num;
+				// Scale factor width/rowWidth: width 160, rowWidth 320 halves cells to 50 and spacing to 5.
+				float scaledCellWidth = width * gridLayoutWidth / rowWidth;
 				if (spacingRight > 0f)
 				{
-					layoutGroup.spacing = new Vector2(spacingRight * (num2 / gridLayoutWidth), spacingBottom);
+					layoutGroup.spacing = new Vector2(spacingRight * (scaledCellWidth / gridLayoutWidth), spacingBottom);
 				}
-				layoutGroup.cellSize = new Vector2(num2, gridLayoutHeigth);
+				layoutGroup.cellSize = new Vector2(scaledCellWidth, gridLayoutHeigth);
 			}
 		}
 	}

@@ -95,16 +95,16 @@ public class ShopItem : MonoBehaviour
 		});
 		if (setAnimationBool)
 		{
-			foreach (Animator animator2 in mannequin.animators)
+			foreach (Animator animator in mannequin.animators)
 			{
-				animator2.SetBool(animationBoolToSet, value: true);
+				animator.SetBool(animationBoolToSet, value: true);
 			}
 		}
 		if (setAnimationTrigger)
 		{
-			foreach (Animator animator3 in mannequin.animators)
+			foreach (Animator animator in mannequin.animators)
 			{
-				animator3.SetTrigger(animationTriggerToSet);
+				animator.SetTrigger(animationTriggerToSet);
 			}
 		}
 	}
