@@ -157,7 +157,7 @@ public class FlyAbility : BaseMoveAbility, IItemChecker
             upDownVector = CheckWaterCollision(upDownVector);
         }
 
-        Vector3 upVector = (forwardVector + upDownVector) * speedMultiplier;
+        Vector3 moveVector = (forwardVector + upDownVector) * speedMultiplier;
         animal.animalTransform.eulerAngles += Vector3.up * moveDirection.x * rotateSpeed * refreshTime;
 
         Vector3 euler = animal.animalTransform.eulerAngles;
@@ -182,11 +182,11 @@ public class FlyAbility : BaseMoveAbility, IItemChecker
 
         if (animal.cc != null)
         {
-            animal.cc.Move(upVector * refreshTime);
+            animal.cc.Move(moveVector * refreshTime);
         }
         else
         {
-            animal.rb.MovePosition(animal.animalTransform.position + upVector * refreshTime);
+            animal.rb.MovePosition(animal.animalTransform.position + moveVector * refreshTime);
         }
     }
 

@@ -52,11 +52,11 @@ public class GetAllysAbility : ActiveAbility, IItemChecker
 
         AllyAbility tempAlly = tempAnimal.GetAbility<AllyAbility>();
 
-        // The stored flag is inverted: 0 is saved when iFuckedWithYou is true, and load reverses
-        // this in the next line.
-        bool iFuckedWithYou = PlayerPrefs.GetInt("ally_" + i + "_canMakeChild") == 0 ? false : true;
+        // The stored flag is canMakeChild, the inverse of iFuckedWithYou: 0 is saved when
+        // iFuckedWithYou is true.
+        bool canMakeChild = PlayerPrefs.GetInt("ally_" + i + "_canMakeChild") != 0;
 
-        tempAlly.iFuckedWithYou = !iFuckedWithYou;
+        tempAlly.iFuckedWithYou = !canMakeChild;
 
         LoadCustomizes(i, tempAnimal);
 
