@@ -209,7 +209,7 @@ public class GrabAbility : ActiveAbility, IItemChecker
         if (animal.rb)
         {
             animal.rb.isKinematic = false;
-            animal.rb.velocity = new Vector3();
+            animal.rb.velocity = Vector3.zero;
         }
 
         if (foodInMouth)

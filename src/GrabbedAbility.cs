@@ -40,7 +40,7 @@ public class GrabbedAbility : ActiveAbility
 		if (animalRigidbody)
 		{
 			// Clears velocity so the animal does not keep its old motion when carrying ends.
-			animalRigidbody.velocity = new Vector3();
+			animalRigidbody.velocity = Vector3.zero;
 			animalRigidbody.isKinematic = isGrabbed;
 		}
 		
